@@ -189,6 +189,7 @@ public class SmartFoxManager : MonoBehaviour {
 				smartFox.AddEventListener(SFSEvent.ROOM_JOIN, onJoinRoom);
 				smartFox.AddEventListener(SFSEvent.LOGIN, onLogin);
 				smartFox.AddEventListener(SFSEvent.LOGOUT, onLogout);
+				smartFox.AddEventListener(SFSEvent.USER_EXIT_ROOM, onUserExitRoom);
 				
 				smartFox.AddEventListener(SFSEvent.CONNECTION_LOST, onConnectionLost);
 				smartFox.AddEventListener(SFSEvent.SOCKET_ERROR, onConnectionLost);
@@ -493,7 +494,7 @@ public class SmartFoxManager : MonoBehaviour {
 	}
 	
 	
-	public void sendSFSMessage (string cmd, SFSObject parameters, Room r) {
+	public void sendSFSMessage (string cmd, SFSObject parameters, Room r = null) {
 		if (r == null){
 			r = smartFox.LastJoinedRoom;
 		}
