@@ -41,8 +41,9 @@ namespace UnityEngine
 			catch (Exception e) { Debug.Log("EXCEPTION " + e); }
 		}
 
-		// One frame: Start for new scripts, Update, coroutines that are due, then a scene that was asked for.
-		public static void Frame(float deltaTime)
+		// One frame: Start for new scripts, the host's input (clicks, as the UI's event system), Update,
+		// coroutines that are due, then a scene that was asked for.
+		public static void Frame(float deltaTime, Action input = null)
 		{
 			cuadro++;
 			Time.deltaTime = deltaTime;
@@ -50,6 +51,7 @@ namespace UnityEngine
 			List<MonoBehaviour> scripts = Todos().SelectMany(g => g.componentes.OfType<MonoBehaviour>()).ToList();
 			foreach (MonoBehaviour m in scripts.Where(m => !m.iniciado))
 				if (m.Vivo && m.gameObject.activeInHierarchy) { m.iniciado = true; Ejecutar(() => m.Llamar("Start")); }
+			if (input != null) Ejecutar(input);
 			foreach (MonoBehaviour m in scripts)
 				if (m.iniciado && m.Vivo && m.gameObject.activeInHierarchy) Ejecutar(() => m.Llamar("Update"));
 			foreach (Coroutine c in rutinas.ToArray())
