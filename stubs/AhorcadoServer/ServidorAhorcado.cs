@@ -101,6 +101,7 @@ public class ServidorAhorcado
 			while (true)
 			{
 				TcpClient tcp = escucha.AcceptTcpClient();
+				tcp.NoDelay = true;
 				Cliente c = new Cliente { tcp = tcp, escritor = new StreamWriter(tcp.GetStream()) };
 				lock (cerrojo) clientes.Add(c);
 				new Thread(() => Atender(c)) { IsBackground = true }.Start();
@@ -236,7 +237,7 @@ public class ServidorAhorcado
 		c.sala = sala;
 		Enviar(c, Mensaje("join", "room", sala));
 		if (sala != SalaJuego) return;
-		Partida g = partidas.LastOrDefault(x => x.Yo(j) >= 0 && x.ganador == "-1");
+		Partida g = partidas.FirstOrDefault(x => x.Yo(j) >= 0 && x.ganador == "-1");
 		if (g != null) { AvisarNuevaPartida(j, g); return; }
 		Jugador otro = jugadores.FirstOrDefault(x => x != j && x.esperando && x.cliente?.sala == SalaJuego);
 		if (otro == null) j.esperando = true;

@@ -56,7 +56,7 @@ namespace Sfs2X
 			conectando = true;
 			Task.Run(async () =>
 			{
-				TcpClient c = new TcpClient();
+				TcpClient c = new TcpClient { NoDelay = true };
 				try { await c.ConnectAsync(host, port); }
 				catch (Exception e)
 				{
