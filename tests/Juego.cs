@@ -62,6 +62,13 @@ public class Juego : IDisposable
 	public static string Texto(string nombre) { return GameObject.Find(nombre).GetComponent<Text>().text; }
 	public static string Sprite(string nombre) { return GameObject.Find(nombre).GetComponent<Image>().sprite?.name; }
 
+	public static string Guardado(string etiqueta)
+	{
+		System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+		doc.Load(Path.Combine(Application.persistentDataPath, "PlayerData1221-2s.xml"));
+		return doc.GetElementsByTagName(etiqueta)[0].InnerText;
+	}
+
 	public void Frame(Action entrada = null)
 	{
 		foreach (Rival r in rivales) r.sfs.ProcessEvents();
@@ -140,6 +147,14 @@ public class Juego : IDisposable
 		Hasta(() => Escena == "nameFormScene", "nameFormScene");
 		Linea("type InputNombre " + nick);
 		HastaDentro();
+	}
+
+	// The player quits; its rival is told.
+	public void Salir(Rival rival)
+	{
+		Host.Quit();
+		Host.Reset();
+		Hasta(() => rival.recibidos.Any(x => x.Item1 == "userConnexion" && !x.Item2.GetBool("connected")), "salida");
 	}
 
 	public bool TableroListo { get { return Escena == "AhorcadoScene" && GameObject.Find("TemaFrase")?.GetComponent<Text>().text != "" && !Activo("PanelCargando"); } }

@@ -9,13 +9,6 @@ using Xunit;
 // One test for each job of the game, played as a person would through the example's scene.
 public class TrabajosTests : Juego
 {
-	static string Guardado(string etiqueta)
-	{
-		XmlDocument doc = new XmlDocument();
-		doc.Load(Path.Combine(Application.persistentDataPath, "PlayerData1221-2s.xml"));
-		return doc.GetElementsByTagName(etiqueta)[0].InnerText;
-	}
-
 	[Fact]
 	public void J01_PrimerLoginConNick()
 	{

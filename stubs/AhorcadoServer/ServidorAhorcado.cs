@@ -315,7 +315,6 @@ public class ServidorAhorcado
 		d.PutBool("seeRoundEnd", j.verFinRonda);
 		d.PutUtfString("lastRoundWinner", g.ultimoGanadorRonda);
 		d.PutUtfString("previusPhrase", g.frasePrevia);
-		j.verFinRonda = false;
 		j.actual = g;
 		Responder(j, "getUserGameResponse", d);
 		SFSObject n = new SFSObject();
@@ -357,8 +356,10 @@ public class ServidorAhorcado
 		d.PutUtfString("lastRoundWinner", g.ultimoGanadorRonda);
 	}
 
+	// A round's end stays to be seen, on every opening of the game, until the player moves.
 	void Mover(Jugador j, Partida g, string letra)
 	{
+		j.verFinRonda = false;
 		if (g.ganador != "-1") return;
 		if (g.turno != j.id) { Responder(j, "errorTurn"); return; }
 		int yo = g.Yo(j);
