@@ -104,8 +104,8 @@ namespace UnityEngine
 			StringBuilder sb = new StringBuilder();
 			foreach (GameObject g in root == null ? Todos() : Activos(root))
 			{
-				int nivel = 0;
-				for (Transform p = g.transform.parent; p != null && p != root?.transform; p = p.parent) nivel++;
+				int nivel = root == null ? -1 : 0;
+				for (Transform p = g.transform; p != null && p != root?.transform; p = p.parent) nivel++;
 				string sangria = new string(' ', 2 * nivel);
 				foreach (Component c in g.componentes)
 				{
