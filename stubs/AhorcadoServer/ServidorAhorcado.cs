@@ -365,7 +365,7 @@ public class ServidorAhorcado
 		int yo = g.Yo(j);
 		Jugador rival = g.Rival(j);
 		bool repetida = Enumerable.Range(0, g.letras.Size()).Any(i => g.letras.GetSFSObject(i).GetUtfString("letter") == letra);
-		int veces = repetida || letra.Length != 1 ? 0 : g.Normalizada.Count(ch => ch.ToString() == letra);
+		int veces = repetida ? 0 : g.Normalizada.Count(ch => ch.ToString() == letra);
 		bool exito = veces > 0;
 		SFSObject jugada = new SFSObject();
 		jugada.PutUtfString("letter", letra);
