@@ -50,6 +50,8 @@ public class ServidorAhorcado
 		public int[] errores = new int[2], palabras = new int[2], puntos = new int[2];
 		public SFSArray letras = new SFSArray();
 
+		public IEnumerable<ISFSObject> Jugadas { get { return Enumerable.Range(0, letras.Size()).Select(letras.GetSFSObject); } }
+
 		public string[] Frase { get { return Frases[ronda % Frases.Length]; } }
 		public string Normalizada { get { return Normalizar(Frase[0]); } }
 		public int Yo(Jugador j) { return Array.IndexOf(jugadores, j); }
@@ -364,7 +366,7 @@ public class ServidorAhorcado
 		if (g.turno != j.id) { Responder(j, "errorTurn"); return; }
 		int yo = g.Yo(j);
 		Jugador rival = g.Rival(j);
-		bool repetida = Enumerable.Range(0, g.letras.Size()).Any(i => g.letras.GetSFSObject(i).GetUtfString("letter") == letra);
+		bool repetida = g.Jugadas.Any(x => x.GetUtfString("letter") == letra);
 		int veces = repetida ? 0 : g.Normalizada.Count(ch => ch.ToString() == letra);
 		bool exito = veces > 0;
 		SFSObject jugada = new SFSObject();
@@ -375,8 +377,8 @@ public class ServidorAhorcado
 		if (exito) { g.puntos[yo] += PuntosLetra * veces; g.pasarTurno = true; }
 		else { g.errores[yo]++; g.turno = rival.id; g.pasarTurno = false; }
 
-		bool resuelta = exito && g.Normalizada.Where(ch => ch != '_').All(ch => Enumerable.Range(0, g.letras.Size())
-			.Any(i => g.letras.GetSFSObject(i).GetBool("success") && g.letras.GetSFSObject(i).GetUtfString("letter") == ch.ToString()));
+		bool resuelta = exito && g.Normalizada.Where(ch => ch != '_')
+			.All(ch => g.Jugadas.Any(x => x.GetBool("success") && x.GetUtfString("letter") == ch.ToString()));
 		bool perdida = g.errores[yo] >= ErroresRonda;
 		Jugador ganadorRonda = resuelta ? j : perdida ? rival : null;
 		SFSObject d = Jugada(g, j, exito);
