@@ -113,10 +113,12 @@ public class Juego : IDisposable
 		return r;
 	}
 
-	public SFSObject Esperar(Rival r, string cmd)
+	// Until the rival has received cmd (one that meets the condition, where one is given); returns the last such.
+	public SFSObject Esperar(Rival r, string cmd, Func<SFSObject, bool> condicion = null)
 	{
-		Hasta(() => r.recibidos.Any(x => x.Item1 == cmd), cmd);
-		return r.recibidos.Last(x => x.Item1 == cmd).Item2;
+		Func<Tuple<string, SFSObject>, bool> vale = x => x.Item1 == cmd && (condicion == null || condicion(x.Item2));
+		Hasta(() => r.recibidos.Any(vale), cmd);
+		return r.recibidos.Last(vale).Item2;
 	}
 
 	public void Iniciar()
@@ -154,7 +156,7 @@ public class Juego : IDisposable
 	{
 		Host.Quit();
 		Host.Reset();
-		Hasta(() => rival.recibidos.Any(x => x.Item1 == "userConnexion" && !x.Item2.GetBool("connected")), "salida");
+		Esperar(rival, "userConnexion", d => !d.GetBool("connected"));
 	}
 
 	public bool TableroListo { get { return Escena == "AhorcadoScene" && GameObject.Find("TemaFrase")?.GetComponent<Text>().text != "" && !Activo("PanelCargando"); } }

@@ -45,7 +45,7 @@ public class ReglasTests : Juego
 		Rival bea = Emparejar();
 		Salir(bea);
 		bea.Enviar("rivalRematchRequest", "typeRequest", "ACCEPTED");
-		Hasta(() => bea.recibidos.Any(x => x.Item1 == "newUserGameResponse" && x.Item2.GetInt("idGame") == 2), "partida 2");
+		Esperar(bea, "newUserGameResponse", d => d.GetInt("idGame") == 2);
 		bea.idGame = "2";
 		bea.Enviar("getAhorcadoRequest");
 		Esperar(bea, "getUserGameResponse");

@@ -179,7 +179,7 @@ public class TrabajosTests : Juego
 			Hasta(() => Escena == "PantallaInicialScene", "lobby");
 			return;
 		}
-		Hasta(() => bea.recibidos.Any(x => x.Item1 == "newUserGameResponse" && x.Item2.GetInt("idGame") == 2), "partida 2 a bea");
+		Esperar(bea, "newUserGameResponse", d => d.GetInt("idGame") == 2);
 		Hasta(() => TableroListo && Gm.globalData.idGame == "2", "partida nueva");
 		Assert.Equal("REFRANES", Texto("TemaFrase"));
 	}
@@ -274,7 +274,7 @@ public class TrabajosTests : Juego
 
 		Hasta(() => Escena == "PantallaInicialScene", "lobby");
 		Assert.Equal("game", SmartFoxManager.instance.smartFox.LastJoinedRoom.Name);
-		Hasta(() => bea.recibidos.Any(x => x.Item1 == "inGame" && !x.Item2.GetBool("connected")), "inGame a bea");
+		Esperar(bea, "inGame", d => !d.GetBool("connected"));
 	}
 
 	[Fact]
