@@ -275,7 +275,7 @@ public class AhorcadoGameManager : GameManager
         palabrasLength = palabras.Length;
         for (int i = 0; i < palabrasLength; i++)
         {
-            if (frasePartidaFilas[fila].Length + palabras[i].Length + 1 >= numMaxLetrasFila)
+            if (frasePartidaFilas[fila].Length > 0 && frasePartidaFilas[fila].Length + palabras[i].Length + 1 >= numMaxLetrasFila)
             {
                 fila++;
                 numLineas = numLineas + 1;
@@ -285,7 +285,7 @@ public class AhorcadoGameManager : GameManager
                 }
             }
 
-            if (frasePartidaFilas[fila].Length + palabras[i].Length + 1 < numMaxLetrasFila)
+            if (frasePartidaFilas[fila].Length == 0 || frasePartidaFilas[fila].Length + palabras[i].Length + 1 < numMaxLetrasFila)
             {
 
                 if (frasePartidaFilas[fila].Length > 0)
@@ -556,13 +556,13 @@ public class AhorcadoGameManager : GameManager
             palabrasLength = palabras.Length;
             for (int i = 0; i < palabrasLength; i++)
             {
-                if (frasePartidaFilas[fila].Length + palabras[i].Length > numMaxLetrasFila)
+                if (frasePartidaFilas[fila].Length > 0 && frasePartidaFilas[fila].Length + palabras[i].Length + 1 >= numMaxLetrasFila)
                 {
                     fila++;
                     numLineas = numLineas + 1;
                 }
 
-                if (frasePartidaFilas[fila].Length + palabras[i].Length <= numMaxLetrasFila)
+                if (frasePartidaFilas[fila].Length == 0 || frasePartidaFilas[fila].Length + palabras[i].Length + 1 < numMaxLetrasFila)
                 {
 
                     if (frasePartidaFilas[fila].Length > 0)
@@ -1383,7 +1383,7 @@ public class AhorcadoGameManager : GameManager
         {
             Debug.Log("NUMERO MÁXIMO DE ERRORES");
 
-            if (movimiento.GetUtfString("idUser1") == globalData.idActualUser)
+            if (movimiento.GetUtfString("userMove") == globalData.idActualUser)
             {
                 errorsUser1 = 5;
             }
@@ -1462,13 +1462,13 @@ public class AhorcadoGameManager : GameManager
                 palabrasLength = palabras.Length;
                 for (int i = 0; i < palabrasLength; i++)
                 {
-                    if (frasePartidaFilas[fila].Length + palabras[i].Length > numMaxLetrasFila)
+                    if (frasePartidaFilas[fila].Length > 0 && frasePartidaFilas[fila].Length + palabras[i].Length + 1 >= numMaxLetrasFila)
                     {
                         fila++;
                         numLineas++;
                     }
 
-                    if (frasePartidaFilas[fila].Length + palabras[i].Length <= numMaxLetrasFila)
+                    if (frasePartidaFilas[fila].Length == 0 || frasePartidaFilas[fila].Length + palabras[i].Length + 1 < numMaxLetrasFila)
                     {
 
                         if (frasePartidaFilas[fila].Length > 0)
@@ -1569,6 +1569,7 @@ public class AhorcadoGameManager : GameManager
         if (obj.GetBool("success"))
         {
             string letraSuccess = letters.GetSFSObject(letters.Size() - 1).GetUtfString("letter");
+            letrasOk.Add(letraSuccess);
             refreshFrase(letraSuccess);
         }
 

@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using System.Xml;
+using Sfs2X.Entities.Data;
 using Sfs2X.Requests;
 using UnityEngine;
 using UnityEngine.UI;
@@ -34,6 +35,19 @@ public class TrabajosTests : Juego
 		Assert.Equal("REFRANES", Texto("TemaFrase"));
 		Assert.Equal(20, GameObject.Find("PanelFrase").transform.childCount);
 		Assert.Equal("bgNombre", Sprite("BgNombreUser"));
+	}
+
+	[Fact]
+	public void J02_TableroConPrimeraPalabraLarga()
+	{
+		string[] frase = ServidorAhorcado.Frases[0];
+		ServidorAhorcado.Frases[0] = new[] { "Independencia o muerte", "Historia" };
+		try
+		{
+			Emparejar();
+			Assert.Equal(20, GameObject.Find("PanelFrase").transform.childCount);
+		}
+		finally { ServidorAhorcado.Frases[0] = frase; }
 	}
 
 	[Fact]
@@ -110,6 +124,25 @@ public class TrabajosTests : Juego
 		Assert.True(Activo("TextoHasPerdidoSiguienteRonda"));
 		Assert.Equal("PELÍCULAS", Texto("TemaFrase"));
 		Assert.Equal(0, Gm.estrellasUser.GetComponentsInChildren<Image>().Count(e => e.color.a == 1f));
+	}
+
+	[Fact]
+	public void J05_RondaPerdidaPorElRival()
+	{
+		Rival bea = Emparejar();
+		for (int i = 0; i < 5; i++)
+		{
+			Letra(Letras(0)[i]);
+			Linea("click BotonPasarTurno");
+			Hasta(() => Gm.idTurno == bea.id, "turno de bea");
+			LetraRival(bea, Fallos(0)[i]);
+		}
+
+		// The next word comes in the same frame and clears both hangmen, so the round's end is played again.
+		SFSObject fin = Esperar(bea, "moveResponse", d => d.GetBool("roundLost"));
+		Frame(() => Gm.moveResponse(fin));
+		Assert.Equal("legsOff", Sprite("LegsRival"));
+		Assert.NotEqual("legs", Sprite("LegsUser"));
 	}
 
 	// ana wins the game by solving three phrases, or bea does after ana's first mistake.
