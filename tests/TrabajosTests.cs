@@ -1,5 +1,8 @@
+using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Xml;
 using Sfs2X.Entities.Data;
 using Sfs2X.Requests;
@@ -187,6 +190,22 @@ public class TrabajosTests : Juego
 		Assert.False(Activo("EsperandoRevancha"));
 	}
 
+	[Fact]
+	public void J07_RevanchaPedidaPorLosDos()
+	{
+		Rival bea = Emparejar();
+		JugarPartida(bea, true);
+		Linea("click Revancha");
+		Segundos(5f);
+		bea.Enviar("rivalRematchRequest", "typeRequest", "REQUEST");
+		Hasta(() => Activo("RespuestaRevancha"), "petición de revancha");
+
+		Segundos(10.5f);
+		Assert.True(Activo("RespuestaRevancha"));
+		Segundos(10f);
+		Assert.True(Activo("PanelFinJuego"));
+	}
+
 	[Theory]
 	[InlineData("AceptarRevancha")]
 	[InlineData("RechazarRevancha")]
@@ -308,6 +327,37 @@ public class TrabajosTests : Juego
 		Hasta(() => Escena == "PantallaInicialScene", "lobby");
 		Assert.Equal("game", SmartFoxManager.instance.smartFox.LastJoinedRoom.Name);
 		Esperar(bea, "inGame", d => !d.GetBool("connected"));
+	}
+
+	// Connected but refused at login, so in no room: the back key quits, which ends the process, so the
+	// example runs as its own process here, finding this test's config.xml above its folder.
+	[Fact]
+	public void J12_TeclaAtrasSinSalaCierraElJuego()
+	{
+		PrimerLogin("ana");
+		string fichero = Path.Combine(Application.persistentDataPath, "PlayerData1221-2s.xml");
+		File.WriteAllText(fichero, File.ReadAllText(fichero).Replace(Guardado("password"), "mala"));
+		Directory.CreateDirectory(Path.Combine(carpeta, "bin"));
+		foreach (string f in new[] { "Example.dll", "Example.runtimeconfig.json", "Ahorcado.dll", "UnityEngine.dll", "Sfs2X.dll" })
+			File.Copy(Path.Combine(AppContext.BaseDirectory, f), Path.Combine(carpeta, "bin", f));
+		Directory.CreateDirectory(Path.Combine(carpeta, "src", "Assets", "Resources", "Xml"));
+		File.Copy(Path.Combine(Application.dataPath, "Resources", "Xml", "config.xml"), Path.Combine(carpeta, "src", "Assets", "Resources", "Xml", "config.xml"));
+
+		ProcessStartInfo inicio = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true };
+		inicio.ArgumentList.Add(Path.Combine(carpeta, "bin", "Example.dll"));
+		inicio.ArgumentList.Add("--data");
+		inicio.ArgumentList.Add(Application.persistentDataPath);
+		using Process jugador = Process.Start(inicio);
+		ManualResetEventSlim rechazado = new ManualResetEventSlim();
+		jugador.OutputDataReceived += (o, e) => { if (e.Data != null && e.Data.StartsWith("ERROR: ")) rechazado.Set(); };
+		jugador.BeginOutputReadLine();
+		try
+		{
+			Assert.True(rechazado.Wait(20000));
+			jugador.StandardInput.WriteLine("key escape");
+			Assert.True(jugador.WaitForExit(10000));
+		}
+		finally { if (!jugador.HasExited) jugador.Kill(); }
 	}
 
 	[Fact]

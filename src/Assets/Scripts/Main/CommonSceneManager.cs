@@ -93,7 +93,7 @@ public abstract class CommonSceneManager : MonoBehaviour {
 		}
 
 
-		if (Input.GetKeyDown(KeyCode.Escape) || Input.GetKey(KeyCode.Escape))
+		if (Input.GetKeyDown(KeyCode.Escape))
 		{
 			this.onPushBack();
 		}	
@@ -189,6 +189,7 @@ public abstract class CommonSceneManager : MonoBehaviour {
 
 	protected IEnumerator timer(){
 		UnityEngine.Debug.Log("TIMER");
+		string timerFunction = this.timerFunction;
 
 		Time.timeScale = 1.0f;   
 
@@ -196,8 +197,8 @@ public abstract class CommonSceneManager : MonoBehaviour {
 
 		Time.timeScale = 1.0f; 
 
-		if(this.timerFunction!= string.Empty){
-			this.SendMessage(this.timerFunction);
+		if(timerFunction!= string.Empty){
+			this.SendMessage(timerFunction);
 		}
 
 		this.timerFunction = string.Empty;
@@ -304,7 +305,7 @@ public abstract class CommonSceneManager : MonoBehaviour {
 
 		UnityEngine.Debug.Log ("|||||||||||||||||||||| onPushBack |||||||||||||||||||||");
 		UnityEngine.Debug.Log ("Application.loadedLevelName "+SceneManager.GetActiveScene().name);
-		UnityEngine.Debug.Log ("this.sfm.smartFox.LastJoinedRoom.Name " +this.sfm.smartFox.LastJoinedRoom.Name);
+		UnityEngine.Debug.Log ("this.sfm.smartFox.LastJoinedRoom.Name " +(sfm != null && this.sfm.smartFox.LastJoinedRoom != null ? this.sfm.smartFox.LastJoinedRoom.Name : null));
 		if(sfm != null){
 			if(this.sfm.smartFox.IsConnected){
 				if(SceneManager.GetActiveScene().name == "LobbyNewScene" || SceneManager.GetActiveScene().name == "PantallaInicialScene") {
@@ -313,7 +314,7 @@ public abstract class CommonSceneManager : MonoBehaviour {
 					
 				}
 				
-				if(this.sfm.smartFox.LastJoinedRoom.Name != "game"){
+				if(this.sfm.smartFox.LastJoinedRoom != null && this.sfm.smartFox.LastJoinedRoom.Name != "game"){
 					UnityEngine.Debug.Log ("this.sfm.smartFox.LastJoinedRoom != game");
 
 					if(globalData.gameMode != "realTime"){
