@@ -66,13 +66,13 @@ public static class Anfitrion
 		{
 			case "click":
 				Button boton = objeto?.GetComponent<Button>();
-				if (boton == null) return "no active button " + partes[1] + "\n";
+				if (boton == null) return "no active button " + partes.ElementAtOrDefault(1) + "\n";
 				if (!boton.interactable) return partes[1] + " is not interactable\n";
 				boton.onClick.Invoke();
 				return "";
 			case "type":
 				InputField campo = objeto?.GetComponent<InputField>();
-				if (campo == null) return "no active input field " + partes[1] + "\n";
+				if (campo == null) return "no active input field " + partes.ElementAtOrDefault(1) + "\n";
 				campo.text = partes.Length > 2 ? partes[2] : "";
 				campo.onEndEdit.Invoke(campo.text);
 				return "";

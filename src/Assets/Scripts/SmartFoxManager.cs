@@ -363,7 +363,7 @@ public class SmartFoxManager : MonoBehaviour {
 		Room room = ((Room) evt.Params["room"]);
 		SFSUser user = (SFSUser)evt.Params["user"];
 		
-		UnityEngine.Debug.Log("**SFS [ON LEAVE ROOM] " + room.Name + " user "+ _u.Name );
+		UnityEngine.Debug.Log("**SFS [ON LEAVE ROOM] " + room.Name + " user "+ user.Name );
 		
 		string s = room.Name + "RoomExit";
 		

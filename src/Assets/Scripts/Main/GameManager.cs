@@ -226,6 +226,7 @@ public abstract class GameManager : CommonSceneManager {
 				this.PanelInfoRIGEsperandoAvisando.SetActive(true);
 				this.PanelInfoRIGEsperandoAvisando.GetComponent<Text>().text = "Avisando a "+globalData.nameRivalUser+" para que juegue";
 				
+				this.endPuntosSuspensivos = false;
 				StartCoroutine(puntosSuspensivos());
 				StartCoroutine(countdown(30));
 				
@@ -261,8 +262,6 @@ public abstract class GameManager : CommonSceneManager {
 				Time.timeScale = 1.0f;  
 			}
 		}
-		
-		endPuntosSuspensivos = false;
 		
 	}
 	
