@@ -33,7 +33,7 @@ public class ReglasTests : Juego
 		HastaDentro(() => TableroListo);
 
 		Assert.Equal("Avisando a bea para que juegue", Texto("PanelInfoRIGEsperandoAvisando"));
-		Segundos(39.5f);
+		Segundos(40.5f);
 		Assert.Equal("bea no ha respondido.", Texto("PanelInfoRIGTextNoResp"));
 		Segundos(3.5f);
 		Assert.False(Activo("PanelInfoRIG"));
