@@ -266,8 +266,7 @@ public class ServidorAhorcado
 
 	void Extension(Jugador j, string cmd, SFSObject p)
 	{
-		Partida g = partidas.FirstOrDefault(x => x.id.ToString() == p.GetUtfString("idGame") && x.Yo(j) >= 0)
-			?? partidas.LastOrDefault(x => x.Yo(j) >= 0);
+		Partida g = partidas.FirstOrDefault(x => x.id.ToString() == p.GetUtfString("idGame") && x.Yo(j) >= 0);
 		switch (cmd)
 		{
 			case "setGCMIdRequest":
