@@ -62,11 +62,19 @@ public class Juego : IDisposable
 	public static string Texto(string nombre) { return GameObject.Find(nombre).GetComponent<Text>().text; }
 	public static string Sprite(string nombre) { return GameObject.Find(nombre).GetComponent<Image>().sprite?.name; }
 
+	static string DatosGuardados { get { return Path.Combine(Application.persistentDataPath, "PlayerData1221-2s.xml"); } }
+
 	public static string Guardado(string etiqueta)
 	{
 		System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
-		doc.Load(Path.Combine(Application.persistentDataPath, "PlayerData1221-2s.xml"));
+		doc.Load(DatosGuardados);
 		return doc.GetElementsByTagName(etiqueta)[0].InnerText;
+	}
+
+	// The saved password no longer matches the server's, so the next login is refused.
+	public static void ContraseñaErronea()
+	{
+		File.WriteAllText(DatosGuardados, File.ReadAllText(DatosGuardados).Replace(Guardado("password"), "mala"));
 	}
 
 	public void Frame(Action entrada = null)

@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using System.Threading;
 using UnityEngine;
@@ -12,8 +11,7 @@ public class ReglasTests : Juego
 	public void LoginGuardadoConContraseñaErroneaNoEntra()
 	{
 		PrimerLogin("ana");
-		string fichero = Path.Combine(Application.persistentDataPath, "PlayerData1221-2s.xml");
-		File.WriteAllText(fichero, File.ReadAllText(fichero).Replace(Guardado("password"), "mala"));
+		ContraseñaErronea();
 		Reiniciar();
 		Frame();
 		Hasta(() => SmartFoxManager.instance.smartFox.IsConnected, "conexión");

@@ -335,8 +335,7 @@ public class TrabajosTests : Juego
 	public void J12_TeclaAtrasSinSalaCierraElJuego()
 	{
 		PrimerLogin("ana");
-		string fichero = Path.Combine(Application.persistentDataPath, "PlayerData1221-2s.xml");
-		File.WriteAllText(fichero, File.ReadAllText(fichero).Replace(Guardado("password"), "mala"));
+		ContraseñaErronea();
 		Directory.CreateDirectory(Path.Combine(carpeta, "bin"));
 		foreach (string f in new[] { "Example.dll", "Example.runtimeconfig.json", "Ahorcado.dll", "UnityEngine.dll", "Sfs2X.dll" })
 			File.Copy(Path.Combine(AppContext.BaseDirectory, f), Path.Combine(carpeta, "bin", f));
