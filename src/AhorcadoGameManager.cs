@@ -297,7 +297,7 @@ public class AhorcadoGameManager : GameManager
                     frasePartidaFilas[fila] = palabras[i];
                 }
             }
-            Debug.Log("FRASE FILA " + fila + " = " + @frasePartidaFilas[fila]);
+            Debug.Log("FRASE FILA " + fila + " = " + frasePartidaFilas[fila]);
         }
 
 
@@ -535,7 +535,6 @@ public class AhorcadoGameManager : GameManager
 
 
 
-            int lettersLength = letters.Size();
 
             resetTeclado();
 
@@ -574,7 +573,7 @@ public class AhorcadoGameManager : GameManager
                         frasePartidaFilas[fila] = palabras[i];
                     }
                 }
-                Debug.Log("FRASE FILA " + fila + " = " + @frasePartidaFilas[fila]);
+                Debug.Log("FRASE FILA " + fila + " = " + frasePartidaFilas[fila]);
             }
 
             fraseNormalizadaLength = fraseNormalizada.Length;
@@ -868,14 +867,13 @@ public class AhorcadoGameManager : GameManager
 
                         float pos_x = marginLateralFila + ((widthLetrasFrase + margin_letras_x) * i) - 334 + ((widthLetrasFrase + margin_letras_x) / 2);
 
-                        Transform letraFrase = (Transform)Instantiate(prefabLetraFrase);
+                        Transform letraFrase = Instantiate(prefabLetraFrase);
                         letraFrase.name = "LetraFrase_" + fraseCortada[i].ToString();
 
                         letraFrase.SetParent(GameObject.Find("PanelFrase").transform);
                         letraFrase.localScale = new Vector3(1, 1, 1);
 
-                        Vector3 scalePos = new Vector3(pos_x, pos_y, 0);
-                        letraFrase.localPosition = scalePos;
+                        letraFrase.localPosition = new Vector3(pos_x, pos_y, 0);
 
                         Debug.Log("#######--------------- " + fraseCortada[i].ToString() + "  letraFrase.transform.localPosition.x " + letraFrase.transform.localPosition.x + "   --  letraFrase.transform.localPosition.y " + letraFrase.transform.localPosition.y);
 
@@ -1022,11 +1020,11 @@ public class AhorcadoGameManager : GameManager
 
     public void cambiarOpacidadTeclado2()
     {
-        bool bulMyTurn = false;
+        bool bulRivalTurn = false;
 
         if (idTurno != globalData.idActualUser)
         {
-            bulMyTurn = true;
+            bulRivalTurn = true;
         }
 
         Image[] teclaLetra = panelTeclado.GetComponentsInChildren<Image>();
@@ -1035,7 +1033,7 @@ public class AhorcadoGameManager : GameManager
         {
             if (i.gameObject != panelTeclado)
             {
-                if (bulMyTurn == true)
+                if (bulRivalTurn == true)
                 {
                     i.color = new Color(1f, 1f, 1f, 1f);
 
@@ -1420,9 +1418,9 @@ public class AhorcadoGameManager : GameManager
 
                 GameObject.Find("BgFinRonda").GetComponent<Animation>().Play();
 
-                int childss = panelFrase.transform.childCount;
+                int childs = panelFrase.transform.childCount;
 
-                for (int i = childss - 1; i >= 0; i--)
+                for (int i = childs - 1; i >= 0; i--)
                 {
                     DestroyImmediate(panelFrase.transform.GetChild(i).gameObject);
                 }
@@ -1441,7 +1439,6 @@ public class AhorcadoGameManager : GameManager
 
 
 
-                int lettersLength = letters.Size();
 
                 resetTeclado();
 
