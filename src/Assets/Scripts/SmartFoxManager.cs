@@ -84,12 +84,12 @@ public class SmartFoxManager : MonoBehaviour {
 			UnityEngine.Debug.Log("NOTIFICACION: ");
 			if (allPushNotifications.Length > 0){
 				
-				string pushNotician = allPushNotifications[allPushNotifications.Length-1]; //EN CASO DE HABER VARIAS NOTIFICACIONES COGEMOS SIEMPRE LA ULTIMA
+				string pushNotification = allPushNotifications[allPushNotifications.Length-1]; //EN CASO DE HABER VARIAS NOTIFICACIONES COGEMOS SIEMPRE LA ULTIMA
 				UnityEngine.Debug.Log("NOTIFICACION JIJI: " + allPushNotifications[allPushNotifications.Length-1]);
 				
 				//SEPARAMOS LA NOTIFICACION POR SUS CORRESPONDIENTES VALORES
 				string[] seps = {"__"};
-				string[] dataNotification = pushNotician.Split(seps, StringSplitOptions.RemoveEmptyEntries);
+				string[] dataNotification = pushNotification.Split(seps, StringSplitOptions.RemoveEmptyEntries);
 				globalData.isRivalConnected = true;
 				globalData.idGame = dataNotification[0]; //id game
 				globalData.idGame2 = dataNotification[0];
@@ -348,7 +348,7 @@ public class SmartFoxManager : MonoBehaviour {
 		
 		if(Application.platform == RuntimePlatform.Android && globalData.GCMid.Equals("-1")){
 			UnityEngine.Debug.Log("GET GMCID");
-			string[] allPushNotifications = androidClass.CallStatic<string[]>("getPushNotifications");
+			androidClass.CallStatic<string[]>("getPushNotifications");
 			
 			getGCMId();
 		}

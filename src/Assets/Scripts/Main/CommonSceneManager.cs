@@ -193,7 +193,7 @@ public abstract class CommonSceneManager : MonoBehaviour {
 
 		Time.timeScale = 1.0f;   
 
-		yield return new WaitForSeconds (timeLeft);;
+		yield return new WaitForSeconds (timeLeft);
 
 		Time.timeScale = 1.0f; 
 
@@ -212,7 +212,7 @@ public abstract class CommonSceneManager : MonoBehaviour {
 
 		Time.timeScale = 1.0f;   
 
-		yield return new WaitForSeconds (timeLeft);;
+		yield return new WaitForSeconds (timeLeft);
 
 		Time.timeScale = 1.0f;  
 
